@@ -134,5 +134,9 @@ namespace CollegePay.Controllers
 
             }
         }
+        public IActionResult Error()
+        {
+            return View();
+        }
     }
 }
