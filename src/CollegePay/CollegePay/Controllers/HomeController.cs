@@ -5,11 +5,19 @@ using Newtonsoft.Json;
 using System;
 using System.Text;
 using System.Security.Cryptography;
+using Microsoft.Extensions.Configuration;
 
 namespace CollegePay.Controllers
 {
     public class HomeController : Controller
     {
+        private readonly IConfiguration configuration;
+
+        public HomeController(IConfiguration configuration)
+        {
+            this.configuration = configuration;
+        }
+
         public string GenerateRef()
         {
             string TxnRef = "SF" + Guid.NewGuid().ToString().Replace("-", null).Substring(0, 7);
@@ -122,7 +130,7 @@ namespace CollegePay.Controllers
 
             using (HttpClient success = new HttpClient())
             {
-                var url = string.Format("https://sandbox.interswitchng.com/webpay/api/v1/gettransaction.json?productid={0}&amount={1}&transactionreference={2}", "YOUR_PRODUCT_ID", model.amount, model.txnref);
+                var url = string.Format(configuration["WebPayUrl"] + "/api/v1/gettransaction.json?productid={0}&amount={1}&transactionreference={2}", "YOUR_PRODUCT_ID", model.amount, model.txnref);
                 var request = new HttpRequestMessage(HttpMethod.Get, url);
                 request.Headers.Add("hash", hash);
                 var response = success.SendAsync(request);
