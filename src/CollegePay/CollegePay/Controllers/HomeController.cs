@@ -101,15 +101,15 @@ namespace CollegePay.Controllers
                 cust_id = model.CustomerId,
                 site_redirect_url = redirectUrl,
                 amount = model.Amount + transactionfee,
-                hash = generateHash(transRef, "YOUR_PRODUCT_ID", "101", (model.Amount + transactionfee) * 100, redirectUrl),
+                hash = generateHash(transRef, "YOUR_PRODUCT_ID", "101", Math.Round((model.Amount + transactionfee) * 100), redirectUrl),
                 txn_ref = transRef,
                 cust_name = model.Name,
-                minorAmount = (model.Amount + transactionfee) * 100,
+                minorAmount = Math.Round((model.Amount + transactionfee) * 100),
                 pay_item_id = "101",
                 product_id = "YOUR_PRODUCT_ID",
-                Split1Amount = split1 * 100,
-                Split2Amount = split2 * 100,
-                Split3Amount = split3 * 100
+                Split1Amount = Math.Round(split1 * 100),
+                Split2Amount = Math.Round(split2 * 100),
+                Split3Amount = Math.Round(split3 * 100)
                
 
 
