@@ -73,24 +73,24 @@ namespace CollegePay.Controllers
             double split1;
             double split2;
             double split3;
-            double wellKnownSplit1;
+            double splitTotal;
             double transactionfee = 300;
             string redirectUrl = "http://localhost:61398/Home/Redirect";
             split1 = Roundup((model.Amount * 0.6),2);
             split2 = Roundup((model.Amount * 0.2),2);
             split3 = Roundup((model.Amount * 0.2), 2);
             split3 = Roundup(split3, 2);
-            wellKnownSplit1 = split1 + split2 + split3;
-            wellKnownSplit1 = Roundup(wellKnownSplit1, 2);
-            if (model.Amount > wellKnownSplit1)
+            splitTotal = split1 + split2 + split3;
+            splitTotal = Roundup(splitTotal, 2);
+            if (model.Amount > splitTotal)
             {
-                double differences = model.Amount - wellKnownSplit1;
+                double differences = model.Amount - splitTotal;
                 split3 = differences + split3;
             }
                 
-            else if (model.Amount < wellKnownSplit1)
+            else if (model.Amount < splitTotal)
             {
-                double differences = wellKnownSplit1 - model.Amount;
+                double differences = splitTotal - model.Amount;
                 split3 -= differences;
             }
 
