@@ -94,7 +94,7 @@ namespace CollegePay.Controllers
                 split3 -= differences;
             }
 
-            Postdata model1 = new Postdata
+            Postdata postdata = new Postdata
             {
                 
                 currency = "566",
@@ -115,7 +115,7 @@ namespace CollegePay.Controllers
 
             };
 
-            return RedirectToAction("Details", model1);
+            return RedirectToAction("Details", postdata);
 
         }
         public ActionResult Details(CollegePay.Models.Postdata model)
@@ -128,12 +128,12 @@ namespace CollegePay.Controllers
         {
             string hash = generateHashForStatus("YOUR_PRODUCT_ID", model.txnref);
 
-            using (HttpClient success = new HttpClient())
+            using (HttpClient client = new HttpClient())
             {
                 var url = string.Format(configuration["WebPayUrl"] + "/api/v1/gettransaction.json?productid={0}&amount={1}&transactionreference={2}", "YOUR_PRODUCT_ID", model.amount, model.txnref);
                 var request = new HttpRequestMessage(HttpMethod.Get, url);
                 request.Headers.Add("hash", hash);
-                var response = success.SendAsync(request);
+                var response = client.SendAsync(request);
                 var responseStr = response.Result.Content.ReadAsStringAsync().Result;
                 webpayResponse data = JsonConvert.DeserializeObject<webpayResponse>(responseStr);
                 model.response = data;
