@@ -61,10 +61,8 @@ namespace CollegePay.Controllers
         }
         public static double Roundup(double input, int places)
         {
-            var fmod = Math.Pow(10, Convert.ToDouble(places));
-            var intermediate = Math.Ceiling(input * fmod);
-            var total = intermediate / fmod;
-            return total;
+            var multiplier = Math.Pow(10, places);
+            return Math.Ceiling(input * multiplier) / multiplier;
         }
         public ActionResult InputSession(CollegePay.Models.Input model)
         {
