@@ -20,8 +20,7 @@ namespace CollegePay.Controllers
 
         public string GenerateRef()
         {
-            string TxnRef = "SF" + Guid.NewGuid().ToString().Replace("-", null).Substring(0, 7);
-            return TxnRef;
+            return "SF" + Guid.NewGuid().ToString().Replace("-", null).Substring(0, 7);
         }
         [HttpGet]
         public IActionResult Index()
@@ -133,8 +132,7 @@ namespace CollegePay.Controllers
                 request.Headers.Add("hash", hash);
                 var response = client.SendAsync(request);
                 var responseStr = response.Result.Content.ReadAsStringAsync().Result;
-                webpayResponse data = JsonConvert.DeserializeObject<webpayResponse>(responseStr);
-                model.response = data;
+                model.response = JsonConvert.DeserializeObject<webpayResponse>(responseStr);
 
                 return View(model);
 
